@@ -114,6 +114,16 @@ public class Game : MonoBehaviour {
 
 	public const float NextLevelDelay = 3.0f;
 
+	/// <summary>
+	/// How long the end-of-level states last: Success until the next level, Failure until the
+	/// flash toward black is done.
+	/// </summary>
+	public static class EndOfLevel
+	{
+		public const float Duration = NextLevelDelay;
+		public const float FailDuration = 1f;
+	}
+
 	GameObject[] PlayTimeObjects;
 
 	public const int CreditsPerGame = 1;
