@@ -639,6 +639,8 @@ public class TextOverlay : MonoBehaviour
                 foreach (var label in AllMoneyLabels)
                     if (label.MyType == Type.Independent)
                         sum -= label.Value.TargetValue;
+                // Money cleared on leaving Failure no longer holds the amounts still in flight.
+                sum = Mathf.Max(sum, 0);
                 if (Value.TargetValue != sum)
                 {
                     Value.TargetValue = sum;
