@@ -21,8 +21,8 @@ public static class Scenes
         Host.AddAsset("Images/coinsbutton", Blank("coinsbutton", 1, 1));
         foreach (var name in new[] { "chili", "time", "wave", "surf", "chase", "storm" }) Clip(name, name.Length > 4 ? 30 : 1);
         Host.MakeAssets(Prefabs);
-        Host.AddScene("Splash", Splash);
-        Host.AddScene("Main", Main);
+        Host.AddScene("Splash", BuildSplash);
+        Host.AddScene("Main", BuildMain);
     }
 
     static Sprite Blank(string name, float width, float height) { return new Sprite(name, new Vector2(width, height)); }
@@ -178,7 +178,7 @@ public static class Scenes
         Obstacle<Obstacle>("Bottle", 0.2f, 0.4f, 1, true, o => { o.Speed = 2; o.MoneyOnBypass = 5; }, junk.transform);
     }
 
-    static void Splash()
+    static void BuildSplash()
     {
         Add<SceneLoader>(new GameObject("SceneLoader"), s =>
         {
@@ -188,7 +188,7 @@ public static class Scenes
         });
     }
 
-    static void Main()
+    static void BuildMain()
     {
         var game = new GameObject("Game");
         Add<Game>(game);
@@ -200,7 +200,7 @@ public static class Scenes
         var cam = Obj("Main Camera", new Vector3(0, 0, -10));
         cam.tag = "MainCamera";
         Add<Camera>(cam);
-        Add<MainCamera>(cam);
+        Add<MainCamera>(cam, m => m.MinSoftBoundDistance = 16);
         Add<ScreenTilt>(cam, s => s.OrthographicWidth = 10);
         Add<ObjectManager>(cam, o =>
         {
