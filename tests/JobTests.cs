@@ -131,6 +131,7 @@ public class JobTests : GameTest
         Run(0.1f);
         Assert.Equal(Game.State.Failure, Game.CurrentState);
         Assert.False(Swimmer.GetComponent<Animator>().enabled);
+        Assert.All(Swimmer.GetComponentsInChildren<Collider2D>(), c => Assert.False(c.enabled));
         Assert.NotEmpty(Named("Failure(Clone)"));
         Assert.NotNull(Playing("fanfare_failure"));
         Run(0.5f);
@@ -305,6 +306,7 @@ public class JobTests : GameTest
         Run(0.1f);
         Assert.False(Music.Instance.isPlaying);
         RunUntil(() => ScreenLines.Contains("TAP TO WATCH AD AND CONTINUE 5"), 1.2f);
+        LevelData.Current.Songs = new[] { "storm" };
         Tap();
         RunUntil(() => Music.Instance.isPlaying, 2);
         Assert.Equal("surf", Music.Instance.clip.name);

@@ -143,7 +143,7 @@ public class RuleTests : GameTest
     public void Obstacle_PaysItsBypassOnce()
     {
         StartRun();
-        Spawn("Buoy", Swimmer.transform.position + new Vector3(-3, 20));
+        Spawn("Buoy", Swimmer.transform.position + new Vector3(-3, 2));
         Host.Frame();
         Assert.Equal(10, Game.Money);
         Run(0.5f);
