@@ -19,7 +19,8 @@ public static class Scenes
         foreach (var c in CompactGlyphs) Host.AddAsset("Images/secondary_font", Blank(c.ToString(), 0.5f, 0.6f));
         foreach (var name in new[] { "chili", "time", "wave" }) Host.AddAsset("Images/powerups", Blank(name, 1, 1));
         Host.AddAsset("Images/coinsbutton", Blank("coinsbutton", 1, 1));
-        foreach (var name in new[] { "chili", "time", "wave", "surf", "chase", "storm" }) Clip(name, name.Length > 4 ? 30 : 1);
+        foreach (var name in new[] { "chili", "time", "wave" }) Clip(name, 1);
+        foreach (var song in LevelData.Instance.Levels.SelectMany(l => l.Songs)) Clip(song, 30);
         Host.MakeAssets(Prefabs);
         Host.AddScene("Splash", BuildSplash);
         Host.AddScene("Main", BuildMain);

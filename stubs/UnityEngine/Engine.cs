@@ -132,7 +132,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
@@ -189,16 +188,18 @@ namespace UnityEngine
     public struct AnimatorStateInfo { public float normalizedTime { get; internal set; } }
     public struct AnimatorClipInfo { public AnimationClip clip { get; internal set; } }
 
-    /// <summary>Plays its one clip; the time restarts at 0 when enabled or played.</summary>
+    /// <summary>
+    /// Plays its one clip; the time restarts at 0 when enabled or played. There is no state machine,
+    /// so parameters change nothing.
+    /// </summary>
     public class Animator : Behaviour
     {
         public AnimationClip clip;
         float played;
-        Dictionary<string, object> parameters = new Dictionary<string, object>();
         float length { get { return clip != null && clip.length > 0 ? clip.length : 1; } }
 
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
+        public void SetBool(string name, bool value) { }
+        public void SetInteger(string name, int value) { }
         public void Play(string stateName, int layer, float normalizedTime) { played = normalizedTime * length; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { normalizedTime = played / length }; }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer)
@@ -207,12 +208,6 @@ namespace UnityEngine
         }
         internal void Advance(float dt) { if (isActiveAndEnabled) played += dt; }
         internal override void Enabled() { played = 0; }
-        internal override Component Copy()
-        {
-            var copy = (Animator)base.Copy();
-            copy.parameters = new Dictionary<string, object>(parameters);
-            return copy;
-        }
     }
 
     public class AudioClip : Object
