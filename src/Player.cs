@@ -151,6 +151,9 @@ public class Player : MonoBehaviour {
 			// and the collision reset needs one below 3, so no jump is possible until a non-limb
 			// contact or water entry resets it to 0.
 			IsJumping = 3;
+			// Re-arms the death pose for the next end of level.
+			DeathTime = null;
+			CurrentCauseOfDeath = CauseOfDeath.None;
 		}
 		// State is a flag set; the high score is saved on either a timeout or a success, compared
 		// by level first, then money.
@@ -223,7 +226,7 @@ public class Player : MonoBehaviour {
 		}
 		if (Game.Instance.StateIs(Game.State.EndOfLevel)) {
 			SpeedBurstUntil = 0f;
-			// DeathTime doubles as a once-only latch for the death animation setup.
+			// DeathTime doubles as a latch: the death animation is set up once per end of level.
 			if (DeathTime == null) {
 				if (CurrentCauseOfDeath == CauseOfDeath.Entangle) {
 					GetComponent<Animator>().SetBool("Entangled", true);

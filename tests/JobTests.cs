@@ -127,13 +127,14 @@ public class JobTests : GameTest
     {
         StartRun();
         Run(0.5f);
-        Spawn("Mine", Swimmer.transform.position);
+        Spawn("Net", Swimmer.transform.position);
         Run(0.1f);
         Assert.Equal(Game.State.Failure, Game.CurrentState);
-        Assert.False(Swimmer.GetComponent<Animator>().enabled);
+        Assert.True(Swimmer.GetComponent<Animator>().enabled);
         Assert.All(Swimmer.GetComponentsInChildren<Collider2D>(), c => Assert.False(c.enabled));
         Assert.NotEmpty(Named("Failure(Clone)"));
         Assert.NotNull(Playing("fanfare_failure"));
+        Assert.True(GameObject.Find("Vhs").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 0.3f);
         Run(0.5f);
         Color water = GameObject.Find("Water").GetComponent<SpriteRenderer>().color;
         Assert.True(water.r + water.g + water.b < 0.01f);
@@ -148,8 +149,11 @@ public class JobTests : GameTest
         Assert.Equal(0, Game.Credits);
 
         Game.AddMoney(40);
+        Run(1);
         Spawn("Mine", Swimmer.transform.position);
-        RunUntil(() => ScreenLines.Contains("TAP TO RESTART"), 1.2f);
+        Run(0.1f);
+        Assert.False(Swimmer.GetComponent<Animator>().enabled);
+        RunUntil(() => ScreenLines.Contains("TAP TO RESTART"), 1.1f);
         Tap();
         Assert.Equal(Game.State.Playing, Game.CurrentState);
         Assert.Equal(1, Game.CurrentLevel);
@@ -166,6 +170,7 @@ public class JobTests : GameTest
         Assert.Equal(5, Host.Objects.Count(o => o.GetComponent<Limb>() != null && o.GetComponent<Limb>().IsDetached));
         Assert.NotEmpty(Named("Carnage(Clone)"));
         Assert.NotEmpty(Named("Success(Clone)"));
+        Assert.NotNull(Playing("decapitation"));
         Run(0.5f);
         Assert.True(Game.Money >= money + (int)(Progress.Instance.TimeLeft * 100));
         Assert.True(Progress.Instance.TimeLeft > 1);
