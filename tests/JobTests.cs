@@ -241,6 +241,7 @@ public class JobTests : GameTest
         Assert.NotNull(GameObject.Find("SpeedGlow"));
         Assert.Equal(0, Game.Money);
         Assert.False(Host.Click(buttons[1]));
+        Assert.Null(GameObject.Find("ButtonHelp"));
         Game.AddMoney(500);
         Host.Frame();
         Assert.NotNull(GameObject.Find("ButtonHelp"));

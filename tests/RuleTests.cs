@@ -30,6 +30,7 @@ public class RuleTests : GameTest
         Assert.Equal("i", LevelData.Instance.Prefabs.Last().Key);
         Game.CurrentLevel = 3;
         Assert.Equal(2, LevelData.Current.Difficulty);
+        Assert.Equal(8 * 1.1f, Boat.Instance.GetComponent<Accelerator>().CurrentLevelSpeed, 3);
         Assert.Equal(2, LevelData.Next.Difficulty);
         Game.CurrentLevel = 9;
         Assert.Equal(4, LevelData.Current.Difficulty);
