@@ -46,12 +46,7 @@ namespace UnityEngine
         }
         public static T FindObjectOfType<T>() where T : Object
         {
-            foreach (var go in Host.objects)
-                if (go.activeInHierarchy)
-                    foreach (var c in go.components)
-                        if (c is T t && (!(c is Behaviour b) || b.enabled))
-                            return t;
-            return null;
+            return Host.Live<Component>().OfType<T>().FirstOrDefault(c => !(c is Behaviour b) || b.enabled);
         }
     }
 

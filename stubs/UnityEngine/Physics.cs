@@ -93,7 +93,7 @@ namespace UnityEngine
 
         static List<Collider2D> LiveColliders()
         {
-            return Host.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Collider2D>()).Where(c => c.enabled).ToList();
+            return Host.Live<Collider2D>().Where(c => c.enabled).ToList();
         }
 
         /// <summary>Every collider in the layer mask whose bounds come within the radius of the origin.</summary>
@@ -113,7 +113,7 @@ namespace UnityEngine
 
         internal static void Step(float dt)
         {
-            foreach (var body in Host.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Rigidbody2D>()).ToList())
+            foreach (var body in Host.Live<Rigidbody2D>())
                 if (!body.destroyed) body.Integrate(dt);
 
             var cols = LiveColliders();
