@@ -92,8 +92,7 @@ public class LevelData {
 	{
 		get {
             var prevLevel = Game.Instance.PreviousLevel;
-            // Checks PreviousLevel but looks up CurrentLevel.
-            return prevLevel > 0 ? FindLevelInfo(Game.Instance.CurrentLevel) : null;
+            return prevLevel > 0 ? FindLevelInfo(prevLevel) : null;
         }
 	}
 

@@ -19,6 +19,11 @@ public class OnGameState : MonoBehaviour
 		Game.Instance.StateChangeEvent += StateChangeHandler = new Game.StateChangeHandler(ProcessStateChange);
 	}
 
+	void OnDestroy ()
+	{
+		Game.Instance.StateChangeEvent -= StateChangeHandler;
+	}
+
 	void Start ()
 	{
 		// Fires once at start with the current state on both sides so the initial setup matches.

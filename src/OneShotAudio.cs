@@ -11,10 +11,12 @@ public class OneShotAudio {
 	{
 		if (!Contexts.ContainsKey(context))
 		{
-			Contexts[context] = GameObject.Instantiate(new GameObject("One Shot Audio"));
+			Contexts[context] = new GameObject("One Shot Audio");
 		}
-		// Each call adds another source, so sounds within a context layer over each other.
-		var src = Contexts[context].AddComponent<AudioSource>();
+		// A context keeps one source, so a new sound cuts the one before it in that context.
+		var src = Contexts[context].GetComponent<AudioSource>();
+		if (src == null)
+			src = Contexts[context].AddComponent<AudioSource>();
 		src.Stop();
 		src.spatialBlend = 0;
 		src.clip = clip;

@@ -162,8 +162,8 @@ public class Player : MonoBehaviour {
 		}
 		foreach (Collider2D limb in GetComponentsInChildren<Collider2D>()) {
 			// All child colliders go off on Failure so the body stops hitting anything, and back
-			// on for any other state.
-			limb.enabled = newState != Game.State.Failure;
+			// on for any other state, but for severed limbs, which stay off until Playing.
+			limb.enabled = newState != Game.State.Failure && (AttachedLimbs.Contains(limb.gameObject) || !Limbs.Contains(limb.gameObject));
 		}
 	}
 

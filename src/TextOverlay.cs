@@ -636,6 +636,8 @@ public class TextOverlay : MonoBehaviour
                 // Score shows the total money minus amounts still in flight as independent labels,
                 // so each arriving label appears to add to the counter.
                 float sum = Game.Instance.Money;
+                // Labels of a destroyed overlay never arrive, so they leave the list.
+                AllMoneyLabels.RemoveAll(label => label.Overlay == null);
                 foreach (var label in AllMoneyLabels)
                     if (label.MyType == Type.Independent)
                         sum -= label.Value.TargetValue;

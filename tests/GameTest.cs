@@ -24,7 +24,6 @@ public abstract class GameTest : IDisposable
         Host.Log = Log.Add;
         Score.Current = new Score { Level = 1, Money = 0 };
         typeof(LevelData).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        ((IList)typeof(TextOverlay).GetNestedType("MoneyLabel", BindingFlags.NonPublic).GetField("AllMoneyLabels", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         ((IDictionary)typeof(OneShotAudio).GetField("Contexts", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         Scenes.Register();
     }

@@ -171,6 +171,7 @@ public class JobTests : GameTest
         Assert.NotEmpty(Named("Carnage(Clone)"));
         Assert.NotEmpty(Named("Success(Clone)"));
         Assert.NotNull(Playing("decapitation"));
+        Assert.All(Swimmer.GetComponentsInChildren<Limb>(), l => Assert.False(l.GetComponent<Collider2D>().enabled));
         Run(0.5f);
         Assert.True(Game.Money >= money + (int)(Progress.Instance.TimeLeft * 100));
         Assert.True(Progress.Instance.TimeLeft > 1);
@@ -182,6 +183,7 @@ public class JobTests : GameTest
 
         RunUntil(() => Game.CurrentState == Game.State.Playing, 2.6f);
         Assert.Equal(2, Game.CurrentLevel);
+        Assert.All(Swimmer.GetComponentsInChildren<Limb>(), l => Assert.True(l.GetComponent<Collider2D>().enabled));
         Assert.Equal(40, Boat.Instance.transform.position.x - Swimmer.transform.position.x, 2);
         Assert.Equal("chase", Music.Instance.clip.name);
     }
@@ -381,6 +383,9 @@ public class JobTests : GameTest
 
         var arrow = GameObject.Find("Arrow").transform;
         Assert.Equal(Vector3.Angle(new Vector3(0, 1, 0), Swimmer.transform.position - arrow.position), arrow.eulerAngles.z, 1);
+        arrow.position = Swimmer.transform.position + new Vector3(-3, 1);
+        Host.Frame();
+        Assert.True((arrow.rotation * new Vector3(0, 1, 0) - (Swimmer.transform.position - arrow.position).normalized).magnitude < 0.05f);
         Color32 sky = GameObject.Find("Background").GetComponent<SpriteRenderer>().color;
         Assert.Equal((0x80, 0xC0, 0xF0, 0xFF), (sky.r, sky.g, sky.b, sky.a));
     }

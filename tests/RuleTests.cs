@@ -34,6 +34,7 @@ public class RuleTests : GameTest
         Assert.Equal(2, LevelData.Next.Difficulty);
         Game.CurrentLevel = 9;
         Assert.Equal(4, LevelData.Current.Difficulty);
+        Assert.Equal(1, LevelData.Previous.Difficulty);
         Game.CurrentLevel = 1;
         Assert.Equal(1, LevelData.Next.Difficulty);
         Game.CurrentState = Game.State.Success;
