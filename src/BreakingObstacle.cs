@@ -18,7 +18,7 @@ public class BreakingObstacle : Obstacle {
 		// Each entry is a Resources path, spawned at a random point inside the box bounds.
 		foreach (var prefab in ContentPrefabs)
 		{
-			var go = Instantiate((Resources.Load(prefab) as GameObject)) as GameObject;
+			var go = Instantiate(Resources.Load(prefab) as GameObject);
 			go.transform.position = transform.position 
 				+ new Vector3(Random.Range(-box.bounds.extents.x, box.bounds.extents.x),
 					Random.Range(-box.bounds.extents.y, box.bounds.extents.y), 0);

@@ -182,7 +182,7 @@ public class Player : MonoBehaviour {
 			if (TouchesWater) {
 				IsJumping = 0;
 			}
-			var splash = (GameObject)Instantiate(Splash);
+			var splash = Instantiate(Splash);
 			splash.transform.position = new Vector3(transform.position.x, splash.transform.position.y, splash.transform.position.z);
 		}
 		

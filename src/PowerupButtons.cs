@@ -50,7 +50,7 @@ public class PowerupButtons : MonoBehaviour {
         // Buttons sit side by side, each shifted by the model's anchorMax.x; the bottom is derived
         // from the aspect ratio so they stay square, e.g. width 0.1 at 16:9 gives height about
         // 0.178.
-        float l = p.anchorMin.x + idx*p.anchorMax.x, r = p.anchorMax.x + idx*p.anchorMax.x, t = p.anchorMax.y, a = (float)Screen.width / (float)Screen.height;
+        float l = p.anchorMin.x + idx*p.anchorMax.x, r = p.anchorMax.x + idx*p.anchorMax.x, t = p.anchorMax.y, a = (float)Screen.width / Screen.height;
         float b = t - (r - l) * a;
         var rt = btn.GetComponent<RectTransform>();
         rt.anchorMin = new Vector2(l, b);

@@ -25,7 +25,7 @@ public class SparkleGenerator : MonoBehaviour
         float end = Mathf.Min(now, Game.Instance.CurrentStateTime + ShineInterval * (ShineCount - 0.5f));
         for (float at = start; at < end; at += ShineInterval)
         {
-            GameObject sparkle = (GameObject)Object.Instantiate(Shine);
+            GameObject sparkle = Object.Instantiate(Shine);
             sparkle.transform.position = transform.position;
             float angle = Random.Range(0f, 2 * Mathf.PI);
             sparkle.GetComponent<Rigidbody2D>().velocity = ShineSpeed * new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));

@@ -553,7 +553,7 @@ public class TextOverlay : MonoBehaviour
                 {
                     if (Letters[i] == null)
                     {
-                        Letters[i] = (Image)Instantiate(Overlay.LetterPrefab);
+                        Letters[i] = Instantiate(Overlay.LetterPrefab);
                         Letters[i].transform.SetParent(GameObject.Find("Canvas").transform);
                     }
 
