@@ -142,9 +142,9 @@ public class Music : MonoBehaviour
 				OneShotAudio.Play(SuccessFanfare, "fanfare");
 				FanfareEndsAt = Time.fixedTime + SuccessFanfare.length;
 			}
-			// Schedules the swap relative to when the state was entered, centring the crossfade 3
-			// seconds into Success.
-			PickSong(LevelData.Next, Time.fixedTime - Game.Instance.CurrentStateAge + 3 - CrossFadeLength / 2);
+			// Schedules the swap relative to when the state was entered, half a crossfade before the
+			// next level starts.
+			PickSong(LevelData.Next, Time.fixedTime - Game.Instance.CurrentStateAge + Game.NextLevelDelay - CrossFadeLength / 2);
 		}
 		else if (newState == Game.State.Retrying)
 		{

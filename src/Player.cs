@@ -281,9 +281,8 @@ public class Player : MonoBehaviour {
 				LastSpeedBurstParticleSpawnTime = Time.fixedTime;
 				GameObject particle = GameObject.Instantiate(SpeedBurstParticle);
 				float radius = Random.Range(0f, SpeedBurstParticleSpawnAreaRadius);
-				// Random point in a disc of the given radius around the swimmer; 6.2831855 is a
-				// full turn in radians.
-				float angle = Random.Range(0f, 6.2831855f);
+				// Random point in a disc of the given radius around the swimmer.
+				float angle = Random.Range(0f, 2 * Mathf.PI);
 				particle.transform.position = transform.position + new Vector3(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius, particle.transform.position.z);
 			}
 		} else {

@@ -281,7 +281,7 @@ public class TextOverlay : MonoBehaviour
             }
         }
 
-        if (Game.Instance.StateIs(Game.State.EndOfLevel) && Game.Instance.CurrentState == Game.State.Success && Game.Instance.CurrentStateAge >= 3f)
+        if (Game.Instance.StateIs(Game.State.EndOfLevel) && Game.Instance.CurrentState == Game.State.Success && Game.Instance.CurrentStateAge >= Game.NextLevelDelay)
             Game.Instance.CurrentState = Game.State.Playing;
 
         if (Game.Instance.CurrentState == Game.State.Failure)
