@@ -108,9 +108,7 @@ public class MainCamera : MonoBehaviour
 		// report overlap.
 		Bounds camBounds = new Bounds((BottomLeft + TopRight) / 2, (TopRight - BottomLeft) + new Vector3(0, 0, 1));
 
-		bool overlap = b.Intersects(camBounds);
-
-		return !overlap;
+		return !b.Intersects(camBounds);
 	}
 
 	public Rect Bounds(float z)

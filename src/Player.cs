@@ -328,8 +328,7 @@ public class Player : MonoBehaviour {
 			int limb = Random.Range(1, AttachedLimbs.Count);
 			Dismember(AttachedLimbs[limb]);
 			if (CarnagePrefabs.Count > 0) {
-				limb = Random.Range(0, CarnagePrefabs.Count);
-				Instantiate(CarnagePrefabs[limb]);
+				Instantiate(CarnagePrefabs[Random.Range(0, CarnagePrefabs.Count)]);
 			}
 		}
 	}

@@ -22,10 +22,8 @@ public class Vhs : MonoBehaviour {
 	{
 		if (Game.Instance.StateIs(Game.State.Menu))
 		{
-			AnimatorStateInfo asi = Anim.GetCurrentAnimatorStateInfo(0);
-			float normalizedTime = asi.normalizedTime;
 			// In the menu the clip restarts whenever it has run once through, so it loops.
-			if (normalizedTime >= 1)
+			if (Anim.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1)
 			{
 				Play();
 			}

@@ -27,9 +27,7 @@ public class WhenAnimationComplete : MonoBehaviour
 		bool complete = true;
 		if (anim != null)
 		{
-			AnimatorStateInfo asi = anim.GetCurrentAnimatorStateInfo(0);
-			float normalizedTime = asi.normalizedTime;
-			if (normalizedTime < 1)
+			if (anim.GetCurrentAnimatorStateInfo(0).normalizedTime < 1)
 			{
 				complete = false;
 			}
