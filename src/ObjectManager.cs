@@ -54,7 +54,7 @@ public class ObjectManager : MonoBehaviour
 	{
 		Camera cam = GetComponent<Camera>();
 		// Camera movement since the last call, used to give layers parallax.
-		float moment = cam.transform.position.x - LastCamPos;
+		float camMovement = cam.transform.position.x - LastCamPos;
 		LastCamPos = cam.transform.position.x;
 		float left = cam.ScreenToWorldPoint(new Vector3(0, 0, WaterZ - transform.position.z)).x, right = GameAreaEdge, currBGPosition;
 		for (int bgType = 0; bgType < Backgrounds.Length; ++bgType)
@@ -64,7 +64,7 @@ public class ObjectManager : MonoBehaviour
 			var overlap = -pref.SpriteOverlap;
 			// Combines constant drift with a fraction of camera movement; a CameraRelativeSpeed of
 			// 1 keeps a layer fixed on screen.
-			var movespeed = pref.AbsoluteSpeed * Time.deltaTime + pref.CameraRelativeSpeed * moment;
+			var movespeed = pref.AbsoluteSpeed * Time.deltaTime + pref.CameraRelativeSpeed * camMovement;
 			if (movespeed != 0.0f)
 			{
 				foreach (var obj in insts)
